@@ -1,0 +1,69 @@
+using System;
+using System.Net.Mail;
+
+namespace Melraria.Utils
+{
+  /// <summary>
+  /// Contains helper methods for URL processing.
+  /// </summary>
+  public static class UrlHelper
+  {
+    /// <summary>
+    /// Checks whether the two URLs are equal, treating missing "http://" or "https://" and "www." as equal.
+    /// </summary>
+    public static bool FuzzyEqual(string url1, string url2)
+    {
+      // Stays 1 when url1 is null or empty, so such a call returns false whatever url2 is.
+      int result = 1;
+      if (!String.IsNullOrEmpty(url1))
+      {
+        // Special case: about:blank
+        if (url1.Trim() == "about:blank" || url2.Trim() == "about:blank")
+        {
+          // Compared exactly, untrimmed, so " about:blank" and "about:blank" are not equal here.
+          return url1 == url2;
+        }
+        Uri one = new Uri(EnsureProtocol(url1));
+        Uri two = new Uri(EnsureProtocol(url2));
+        result = Uri.Compare(one, two, UriComponents.AbsoluteUri, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase);
+      }
+      return result == 0;
+    }
+
+    public static string EnsureProtocol(string url)
+    {
+      string urlToReturn = url.Trim().ToLower();
+      if (!urlToReturn.StartsWith("http://") && !urlToReturn.StartsWith("https://"))
+      {
+        return "http://" + urlToReturn;
+      }
+      return urlToReturn;
+    }
+
+    public static string GetOnlyDomain(string url)
+    {
+      var validDomains = url.Split('.');
+      if (validDomains.Length > 1 && !string.IsNullOrEmpty(validDomains[1]))
+      {
+        return validDomains[1];
+      }
+
+      return UrlTrimmer(url);
+    }
+
+    public static string UrlTrimmer(string url)
+    {
+      string trimmedUrl = url.Trim().ToLower();
+      Uri uri = new Uri(EnsureProtocol(trimmedUrl));
+      string returnUrl = uri.Authority;
+      if (returnUrl.Contains("www."))
+      {
+        returnUrl = returnUrl.Substring(4);
+      }
+
+
+
+      return returnUrl.ToLower();
+    }
+  }
+}
