@@ -1,4 +1,5 @@
 using Melraria.Events.Helpers;
+using Melraria.Utils.IO;
 using Melraria.Utils.Services;
 using log4net;
 using Microsoft.Win32;
@@ -17,7 +18,7 @@ namespace Melraria.Events.Metadata
     /// Base for the typed usage events. It collects install details on demand and posts them as
     /// JSON; if posting fails, the event is handed to EventSafeguard to be kept for later.
     /// </summary>
-    abstract class MetaData : IMetaData
+    public abstract class MetaData : IMetaData
     {
         /// <summary>
         /// Sent as the EventVersion query parameter. Derived classes can change it to mark a new
@@ -31,9 +32,9 @@ namespace Melraria.Events.Metadata
         private EventSafeguard _safeguard = new EventSafeguard();
         public const string ApplicationTitle = "Web Companion";
         /// <summary>
-        /// "sss" is not a seconds-with-milliseconds pattern; it writes seconds padded to three
-        /// digits. Because InstallDate is cut to midnight, the result is always like
-        /// "2020-03-05T00:00:000".
+        /// "sss" is not a seconds-with-milliseconds pattern; seconds never take more than two
+        /// digits, so it writes what "ss" does. Because InstallDate is cut to midnight, the result
+        /// is always like "2020-03-05T00:00:00".
         /// </summary>
         const string InstallDateFormat = "yyyy-MM-ddTHH:mm:sss";
         public const string DefaultLanguageCode = "en-US";
@@ -129,7 +130,7 @@ namespace Melraria.Events.Metadata
             }
         }
 
-        static string AppCommonDataFolder
+        internal static string AppCommonDataFolder
         {
             get
             {
@@ -222,7 +223,7 @@ namespace Melraria.Events.Metadata
 
                 body = string.Format("{{\"Data\": {0}}}", data);
 
-                RestService.SendPostRequest(url, body);
+                RestHelper.SendPostRequest(url, body);
             }
             catch (Exception ex)
             {
@@ -245,7 +246,7 @@ namespace Melraria.Events.Metadata
         {
             try
             {
-                RestService.SendPostRequest(url, body);
+                RestHelper.SendPostRequest(url, body);
             }
             catch (Exception ex)
             {

@@ -109,6 +109,7 @@ namespace Melraria.Utils.Helpers
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr hdc = graphics.GetHdc();
                 int HResolution = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
+                graphics.ReleaseHdc(hdc);
 
                 if (HResolution < 900)
                 {
@@ -145,6 +146,7 @@ namespace Melraria.Utils.Helpers
                 int HResolution = GetDeviceCaps(hdc, (int)DeviceCap.VERTRES);
                 int PhysicalWidth = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
                 int LogPixelsX = GetDeviceCaps(hdc, (int)DeviceCap.LOGPIXELSX);
+                graphics.ReleaseHdc(hdc);
 
                 // This is the physical-to-logical height ratio. For example, a desktop height of
                 // 2160 with VERTRES 1440 gives 1.5.

@@ -15,6 +15,26 @@ namespace Melraria.Utils.IO
       // Send the request.
       var request = (HttpWebRequest)WebRequest.Create(uri);
       request.Method = "GET";
+      return ReadResponse(request);
+    }
+
+    public static string SendPostRequest(string url, string body)
+    {
+      var request = (HttpWebRequest)WebRequest.Create(BuildUri(url));
+      request.Method = "POST";
+      request.ContentType = "application/json";
+
+      // Send the JSON body.
+      var data = Encoding.UTF8.GetBytes(body);
+      using (var requestStream = request.GetRequestStream())
+      {
+        requestStream.Write(data, 0, data.Length);
+      }
+      return ReadResponse(request);
+    }
+
+    private static string ReadResponse(HttpWebRequest request)
+    {
       // GetResponse throws WebException for most error status codes before the check below is
       // reached.
       using (var response = (HttpWebResponse)request.GetResponse())

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Net;
+using Melraria.Utils.IO;
+using Xunit;
+
+namespace Melraria.Tests
+{
+    public class RestTests
+    {
+        [Fact]
+        public void GetSendsTheParametersAndReturnsTheReply()
+        {
+            string result;
+            using (var server = new LocalServer(reply: "pong"))
+            {
+                result = RestHelper.SendGetRequest(server.Url + "ping", new List<KeyValuePair<string, string>>
+                {
+                    new KeyValuePair<string, string>("a", "1"),
+                    new KeyValuePair<string, string>("b", "2")
+                });
+                Assert.Equal("GET", server.Method);
+                Assert.Equal("?a=1&b=2", server.Query);
+            }
+            Assert.Equal("pong", result);
+        }
+
+        [Fact]
+        public void PostSendsTheBody()
+        {
+            using (var server = new LocalServer(reply: "done"))
+            {
+                Assert.Equal("done", RestHelper.SendPostRequest(server.Url, "{\"Data\": {}}"));
+                Assert.Equal("POST", server.Method);
+                Assert.Equal("{\"Data\": {}}", server.Body);
+            }
+        }
+
+        [Fact]
+        public void AnErrorStatusThrows()
+        {
+            using (var server = new LocalServer(HttpStatusCode.InternalServerError))
+                Assert.Throws<WebException>(() => RestHelper.SendPostRequest(server.Url, "{}"));
+        }
+    }
+}
