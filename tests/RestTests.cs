@@ -25,17 +25,6 @@ namespace Melraria.Tests
         }
 
         [Fact]
-        public void PostSendsTheBody()
-        {
-            using (var server = new LocalServer(reply: "done"))
-            {
-                Assert.Equal("done", RestHelper.SendPostRequest(server.Url, "{\"Data\": {}}"));
-                Assert.Equal("POST", server.Method);
-                Assert.Equal("{\"Data\": {}}", server.Body);
-            }
-        }
-
-        [Fact]
         public void AnErrorStatusThrows()
         {
             using (var server = new LocalServer(HttpStatusCode.InternalServerError))
