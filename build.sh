@@ -6,11 +6,12 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 
+mkdir -p stubs/bin
+gcc -shared -fPIC -O2 -o stubs/bin/MozCompressor.dll stubs/MozCompressor.c -llz4
+gcc -shared -fPIC -O2 -o stubs/bin/libgdi32.so stubs/gdi32.c -lX11
 for project in tests/Melraria.Tests.csproj example/Melraria.Example.csproj; do
   dotnet build "$project" -c Release -nologo -v quiet
-  out="$(dirname "$project")/bin/Release/net48"
-  gcc -shared -fPIC -O2 -o "$out/MozCompressor.dll" stubs/MozCompressor.c -llz4
-  gcc -shared -fPIC -O2 -o "$out/libgdi32.so" stubs/gdi32.c -lX11
+  cp stubs/bin/MozCompressor.dll stubs/bin/libgdi32.so "$(dirname "$project")/bin/Release/net48/"
 done
 
 case "${1:-test}" in
