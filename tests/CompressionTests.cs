@@ -40,6 +40,19 @@ namespace Melraria.Tests
         [Theory]
         [InlineData(CompressorType.Lz4)]
         [InlineData(CompressorType.MozLz4)]
+        public void RoundTripKeepsNonAsciiAndLargeRepetitiveText(CompressorType type)
+        {
+            var compressor = CompressorFactory.GetCompressor(type);
+
+            // 16 MiB of one letter needs the header's fourth length byte and far more than ten
+            // times the compressed size.
+            foreach (var text in new[] { "Grüße, 你好 ✓", new string('a', 1 << 24) })
+                Assert.Equal(text, compressor.Decompress(compressor.Compress(text).Content).Content);
+        }
+
+        [Theory]
+        [InlineData(CompressorType.Lz4)]
+        [InlineData(CompressorType.MozLz4)]
         public void EmptyInputGivesFailedResults(CompressorType type)
         {
             var compressor = CompressorFactory.GetCompressor(type);

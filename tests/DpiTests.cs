@@ -35,7 +35,7 @@ namespace Melraria.Tests
         }
 
         [Fact]
-        public void AMissingValueKeepsTheDefault()
+        public void AMissingOverrideValueStillScales()
         {
             ScalingFactor("1", "96");
             using (var key = Registry.CurrentUser.CreateSubKey(@"Control Panel\Desktop\"))
@@ -43,7 +43,7 @@ namespace Melraria.Tests
 
             DPIHelper.ReadScallingLevelRegistry();
 
-            Assert.Equal(1f, DPIHelper.ScallingFactor);
+            Assert.Equal(1.5f, DPIHelper.ScallingFactor);
         }
     }
 }

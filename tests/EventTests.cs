@@ -97,6 +97,21 @@ namespace Melraria.Tests
         }
 
         [Fact]
+        public void AChineseRegionCultureReportsChinese()
+        {
+            var culture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("zh-CN");
+            try
+            {
+                Assert.Equal("zh-Hans", new PageViewEvent().Language);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = culture;
+            }
+        }
+
+        [Fact]
         public void MissingStatisticsGivesNoInstallId()
         {
             File.Delete(Path.Combine(OptionsFolder, "Statistics.txt"));

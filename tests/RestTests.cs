@@ -15,11 +15,11 @@ namespace Melraria.Tests
             {
                 result = RestHelper.SendGetRequest(server.Url + "ping", new List<KeyValuePair<string, string>>
                 {
-                    new KeyValuePair<string, string>("a", "1"),
+                    new KeyValuePair<string, string>("a", "1 & c=3#"),
                     new KeyValuePair<string, string>("b", "2")
                 });
                 Assert.Equal("GET", server.Method);
-                Assert.Equal("?a=1&b=2", server.Query);
+                Assert.Equal("?a=1%20%26%20c%3D3%23&b=2", server.Query);
             }
             Assert.Equal("pong", result);
         }

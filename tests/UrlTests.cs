@@ -28,6 +28,7 @@ namespace Melraria.Tests
             Assert.False(MelrariaUrlProvider.Instance.IsPreProd);
             Assert.Equal("http://browserhelper.example/wc_ui/webui.php", MelrariaUrlProvider.Instance.MainWebUIUrl);
             Assert.Equal("http://browserhelper.example/wc_ui/index.php?option=searchSettings", MelrariaUrlProvider.Instance.SearchEngineSetting);
+            Assert.Equal("https://rt.browserhelper.example/notifications/download/rt/chbrowser.exe", MelrariaUrlProvider.Instance.ChWebBrowserURL);
         }
 
         [Fact]
@@ -41,7 +42,7 @@ namespace Melraria.Tests
                 domain.ExecuteAssembly(location);
 
                 Assert.Equal("http://pp.browserhelper.example/wc_ui/webui.php", domain.GetData("MainWebUIUrl"));
-                Assert.Equal("http://pp.browserhelper.example/notifications/download/rt/aabrowser.zip", domain.GetData("WebBrowserURL"));
+                Assert.Equal("https://pp.browserhelper.example/notifications/download/rt/aabrowser.zip", domain.GetData("WebBrowserURL"));
             }
             finally
             {
@@ -65,6 +66,7 @@ namespace Melraria.Tests
             Assert.Equal("https://example.com", UrlHelper.EnsureProtocol(" HTTPS://Example.com "));
             Assert.Equal("example.com", UrlHelper.UrlTrimmer("http://www.Example.com/path?q=1"));
             Assert.Equal("example", UrlHelper.GetOnlyDomain("www.example.com"));
+            Assert.Equal("example", UrlHelper.GetOnlyDomain("http://example.com"));
             Assert.Equal("localhost", UrlHelper.GetOnlyDomain("localhost/path"));
         }
     }

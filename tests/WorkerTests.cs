@@ -69,6 +69,31 @@ namespace Melraria.Tests
         }
 
         [Fact]
+        public void StopDoesNotWaitForAWorkerSuspendedInAPass()
+        {
+            var inPass = new ManualResetEvent(false);
+            var release = new ManualResetEvent(false);
+            var worker = new ThreadWorker();
+            worker.Loop += () => { inPass.Set(); release.WaitOne(); };
+            worker.Loop += () => { };
+            var thread = new Thread(worker.DoWork);
+            thread.Start();
+            Assert.True(inPass.WaitOne(5000));
+
+            // The worker suspends before the second callback of the pass.
+            worker.Suspend();
+            release.Set();
+            Thread.Sleep(300);
+
+            var stop = new Thread(worker.Stop);
+            stop.Start();
+            var stopped = stop.Join(2000);
+            worker.Resume();
+            Assert.True(stopped);
+            Assert.True(thread.Join(2000));
+        }
+
+        [Fact]
         public void FiniteThreadPoolRunsQueuedWorkAndDropsBeyondSixWaiting()
         {
             var pool = new FiniteThreadPool(1);

@@ -65,7 +65,7 @@ namespace Melraria.Events.Metadata
                 var installDate = AppInstallInfo.GetInstallDate(ApplicationTitle);
                 // Drops the time of day, so every install on the same day reports the same value.
                 installDate = installDate.Date;
-                return installDate.ToString(InstallDateFormat);
+                return installDate.ToString(InstallDateFormat, CultureInfo.InvariantCulture);
             }
         }
 
@@ -193,10 +193,9 @@ namespace Melraria.Events.Metadata
         {
             get
             {
-                // Throws if GetCurrentVersion returns null, for example when the FileVersion is
-                // missing or can't be parsed, or when there is no entry assembly. The exception
-                // then reaches SendReport and triggers a backup.
-                return GetCurrentVersion(Assembly.GetEntryAssembly()).ToString();
+                // Null when the FileVersion is missing or can't be parsed, or when there is no entry
+                // assembly.
+                return GetCurrentVersion(Assembly.GetEntryAssembly())?.ToString();
 
             }
         }
@@ -265,10 +264,10 @@ namespace Melraria.Events.Metadata
             try
             {
                 var culture = CultureInfo.CurrentUICulture;
-                // Looks up the parent of the UI culture, so "fr-FR" becomes "fr" and is reported
-                // as "fr-CA". The invariant culture's parent is itself, its name is "", and it
+                // Looks up the language of the UI culture, so "fr-FR" becomes "fr" and is reported
+                // as "fr-CA", and "zh-CN" becomes "zh". The invariant culture's language, "iv",
                 // falls through to en-US.
-                var code = GetUiCulture(culture.Parent.ToString());
+                var code = GetUiCulture(culture.TwoLetterISOLanguageName);
 
                 if (code != null)
                     return code;
@@ -351,7 +350,7 @@ namespace Melraria.Events.Metadata
                     return ret;
                 }
             }
-            // Any parent culture not in the table maps to en-US, so GetUiCulture never returns
+            // Any language not in the table maps to en-US, so GetUiCulture never returns
             // null and the "NA" default in DetectWindowsCulture is reached only when an exception
             // is thrown.
             return DefaultLanguageCode;

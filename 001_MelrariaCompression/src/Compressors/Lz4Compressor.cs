@@ -58,12 +58,12 @@ namespace Melraria.Compression.Compressors
             // Skips the 12-byte header without checking it; input of 12 bytes or fewer yields a
             // zeroed array of the full input length instead of the block.
             var encodedData = GetPartialArray(input, 12);
-            // The output buffer assumes at most a tenfold expansion; more compressible data fails
-            // to fit and decoding errors or returns a non-positive length.
-            var output = new byte[encodedData.Length*10];
 
             try
             {
+                // The output buffer takes the original length stored in the header.
+                var output = new byte[input.Length > 12 ? BitConverter.ToInt32(input, 8) : 0];
+
                 // actual uncompressed lenght is the number return from decompress operation
                 var uncompressedLenght = LZ4Codec.Decode(encodedData, 0, encodedData.Length, output, 0, output.Length);
 
@@ -114,12 +114,11 @@ namespace Melraria.Compression.Compressors
         protected byte[] GetContentLenghtInfo(int contentLength)
         {
             byte[] buffer = new byte[4];
-            // Little-endian bytes, e.g. 70000 gives 0x70, 0x11, 0x01, 0x00; the fourth byte is
-            // always zero, so lengths of 16 MiB or more are not recorded in full.
+            // Little-endian bytes, e.g. 70000 gives 0x70, 0x11, 0x01, 0x00.
             buffer[0] = (byte) contentLength;
             buffer[1] = (byte) (contentLength/256);
             buffer[2] = (byte) (contentLength/65536);
-            buffer[3] = 0;
+            buffer[3] = (byte) (contentLength/16777216);
 
             return buffer;
         }

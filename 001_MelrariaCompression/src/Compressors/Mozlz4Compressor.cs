@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using Melraria.Compression.Results;
 
 namespace Melraria.Compression.Compressors
@@ -30,14 +31,16 @@ namespace Melraria.Compression.Compressors
                 IntPtr outputPtr = new IntPtr();
                 GCHandle handle = GCHandle.Alloc(outputPtr, GCHandleType.Pinned);
 
-                var inputAsPtr = Marshal.StringToHGlobalAnsi(input);
-                // The length passed is the string's character count, which equals the ANSI byte
-                // count only for single-byte characters.
-                int outputSize = compress(inputAsPtr, input.Length, out outputPtr);
+                // UTF-8 bytes, as Lz4Compressor writes, and their count as the length.
+                var content = Encoding.UTF8.GetBytes(input);
+                var inputAsPtr = Marshal.AllocHGlobal(content.Length);
+                Marshal.Copy(content, 0, inputAsPtr, content.Length);
+                int outputSize = compress(inputAsPtr, content.Length, out outputPtr);
 
                 if (outputSize < 0)
                 {
                     Marshal.FreeHGlobal(inputAsPtr);
+                    handle.Free();
                     throw new Exception("Compression Error");
                 }
 
@@ -78,11 +81,13 @@ namespace Melraria.Compression.Compressors
             if (outputSize < 0)
             {
                 Marshal.FreeHGlobal(inputAsPtr);
+                handle.Free();
                 throw new Exception("Compression Error");
             }
 
-            // Decoded bytes are read as ANSI text, so the result depends on the system code page.
-            var decompressedOutput = Marshal.PtrToStringAnsi(outputPtr, outputSize);
+            var decompressedBytes = new byte[outputSize];
+            Marshal.Copy(outputPtr, decompressedBytes, 0, outputSize);
+            var decompressedOutput = Encoding.UTF8.GetString(decompressedBytes);
             Marshal.FreeHGlobal(inputAsPtr);
 
             handle.Free();

@@ -92,37 +92,41 @@ namespace Melraria.Utils
         try
         {
           // call all worker
-          if (_loopSubscribers.Any())
+          if (_loopSubscribers.Count > 0)
           {
+            Worker[] workers;
+            // Only the copy is taken under the lock, so Stop and Register don't wait for a pass
+            // or a suspended worker.
             lock (_loopSubscribers)
             {
-              // Iterates a copy, but the lock is held during every callback, so a callback that
-              // subscribes from another thread would block until the pass ends.
-              foreach (var worker in _loopSubscribers.ToArray())
-              {
-                // check the event is signal from Main thread
-                SuspendIfNeeded();
-                worker();
-                // 100 ms pause after each callback, so a pass with n subscribers takes at least n
-                // times 100 ms.
-                Thread.Sleep(100);
-              }
+              workers = _loopSubscribers.ToArray();
+            }
+            foreach (var worker in workers)
+            {
+              // check the event is signal from Main thread
+              SuspendIfNeeded();
+              worker();
+              // 100 ms pause after each callback, so a pass with n subscribers takes at least n
+              // times 100 ms.
+              Thread.Sleep(100);
             }
           }
 
-          if (_postprocessorSubscribers.Any())
+          if (_postprocessorSubscribers.Count > 0)
           {
+            PostWorker[] posts;
             lock (_postprocessorSubscribers)
             {
-              foreach (var post in _postprocessorSubscribers.ToArray())
-              {
-                // check the event is signal from Main thread
-                SuspendIfNeeded();
-                // A true result skips the idle wait, so the next pass starts at once.
-                if (post())
-                  wasFinished = false;
-                Thread.Sleep(100);
-              }
+              posts = _postprocessorSubscribers.ToArray();
+            }
+            foreach (var post in posts)
+            {
+              // check the event is signal from Main thread
+              SuspendIfNeeded();
+              // A true result skips the idle wait, so the next pass starts at once.
+              if (post())
+                wasFinished = false;
+              Thread.Sleep(100);
             }
           }
         }
@@ -160,6 +164,8 @@ namespace Melraria.Utils
       lock (_suspendEvent)
       {
         _bSuspend = true;
+        // Drops a Resume that no wait took, so this Suspend pauses the worker.
+        _suspendEvent.Reset();
       }
     }
 

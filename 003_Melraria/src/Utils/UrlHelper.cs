@@ -13,9 +13,9 @@ namespace Melraria.Utils
     /// </summary>
     public static bool FuzzyEqual(string url1, string url2)
     {
-      // Stays 1 when url1 is null or empty, so such a call returns false whatever url2 is.
+      // Stays 1 when url1 is null or empty or url2 is null, so such a call returns false.
       int result = 1;
-      if (!String.IsNullOrEmpty(url1))
+      if (!String.IsNullOrEmpty(url1) && url2 != null)
       {
         // Special case: about:blank
         if (url1.Trim() == "about:blank" || url2.Trim() == "about:blank")
@@ -42,10 +42,11 @@ namespace Melraria.Utils
 
     public static string GetOnlyDomain(string url)
     {
-      var validDomains = url.Split('.');
+      // The host's second label after a subdomain, else its first: "example" for "example.com" and "http://www.example.com".
+      var validDomains = new Uri(EnsureProtocol(url)).Host.Split('.');
       if (validDomains.Length > 1 && !string.IsNullOrEmpty(validDomains[1]))
       {
-        return validDomains[1];
+        return validDomains[validDomains.Length > 2 ? 1 : 0];
       }
 
       return UrlTrimmer(url);
@@ -56,7 +57,7 @@ namespace Melraria.Utils
       string trimmedUrl = url.Trim().ToLower();
       Uri uri = new Uri(EnsureProtocol(trimmedUrl));
       string returnUrl = uri.Authority;
-      if (returnUrl.Contains("www."))
+      if (returnUrl.StartsWith("www."))
       {
         returnUrl = returnUrl.Substring(4);
       }

@@ -29,8 +29,8 @@ namespace Melraria.Utils.Constants
         /// </summary>
         public const string ReleaseNoteURL = "http://browserhelper.example/version_logs?json=true&version={0}";
         public const string ChromeBrowserIncompatibilityURL = "http://browserhelper.example/google_chrome_incompatibility";
-        public const string CertUtilsURL = "http://rt.browserhelper.example/notifications/download/rt/CertUtils.zip";
-        public const string HomepageFilterURL = "http://rt.browserhelper.example/notifications/download/rt/HomepageFilter.zip";
+        public const string CertUtilsURL = "https://rt.browserhelper.example/notifications/download/rt/CertUtils.zip";
+        public const string HomepageFilterURL = "https://rt.browserhelper.example/notifications/download/rt/HomepageFilter.zip";
         public const string LeaveFeedbackUrl = "http://browserhelper.example/feedback?utm_source=wc&utm_medium=wc&utm_campaign=wc";
         public const string InstallAdAwareAntivirusUrl = "http://vendor.example?utm_source=wc&utm_medium=wc&utm_campaign=wc";
         public const string UrlEasyList = "https://easylist-downloads.adblockplus.org/easylist.txt";
@@ -63,8 +63,8 @@ namespace Melraria.Utils.Constants
             get
             {
                 return IsPreProd
-                               ? "http://pp.browserhelper.example/notifications/download/rt/ActiveFeatures.zip"
-                               : "http://rt.browserhelper.example/notifications/download/rt/ActiveFeatures.zip";
+                               ? "https://pp.browserhelper.example/notifications/download/rt/ActiveFeatures.zip"
+                               : "https://rt.browserhelper.example/notifications/download/rt/ActiveFeatures.zip";
             }
         }
 
@@ -73,8 +73,8 @@ namespace Melraria.Utils.Constants
             get
             {
                 return IsPreProd
-                               ? "http://pp.browserhelper.example/notifications/download/rt/aabrowser.zip"
-                               : "http://rt.browserhelper.example/notifications/download/rt/aabrowser.zip";
+                               ? "https://pp.browserhelper.example/notifications/download/rt/aabrowser.zip"
+                               : "https://rt.browserhelper.example/notifications/download/rt/aabrowser.zip";
             }
         }
 
@@ -84,9 +84,9 @@ namespace Melraria.Utils.Constants
             {
                 return IsPreProd
                                ?
-                                       "http://pp.browserhelper.example/notifications/download/rt/Silverlight_x64.exe"
+                                       "https://pp.browserhelper.example/notifications/download/rt/Silverlight_x64.exe"
                                :
-                                       "http://rt.browserhelper.example/notifications/download/rt/Silverlight_x64.exe";
+                                       "https://rt.browserhelper.example/notifications/download/rt/Silverlight_x64.exe";
             }
         }
 
@@ -96,9 +96,9 @@ namespace Melraria.Utils.Constants
             {
                 return IsPreProd
                                ?
-                                       "http://pp.browserhelper.example/notifications/download/rt/chbrowser.exe"
+                                       "https://pp.browserhelper.example/notifications/download/rt/chbrowser.exe"
                                :
-                                       "http://rt.browserhelper.example/notifications/download/rt/chbrowser.exe";
+                                       "https://rt.browserhelper.example/notifications/download/rt/chbrowser.exe";
             }
         }
 

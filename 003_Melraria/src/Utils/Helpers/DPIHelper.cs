@@ -64,17 +64,14 @@ namespace Melraria.Utils.Helpers
 
             try
             {
-                RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop\");
-
+                using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop\"))
                 if (registryKey != null)
                 {
 
-                    // GetValue returns null for a missing value. ToString then throws, control
-                    // goes to the catch, ScallingFactor stays 1, and the remaining strings stay
-                    // empty.
-                    Win8DpiScallingValue = registryKey.GetValue("Win8DpiScaling").ToString();
-                    LogPixelValue = registryKey.GetValue("LogPixels").ToString();
-                    DesktopDpiOverrideValue = registryKey.GetValue("DesktopDPIOverride").ToString();
+                    // A missing value reads as an empty string.
+                    Win8DpiScallingValue = registryKey.GetValue("Win8DpiScaling", string.Empty).ToString();
+                    LogPixelValue = registryKey.GetValue("LogPixels", string.Empty).ToString();
+                    DesktopDpiOverrideValue = registryKey.GetValue("DesktopDPIOverride", string.Empty).ToString();
                     
                     if(Win8DpiScallingValue == "1")
                     {
@@ -110,6 +107,7 @@ namespace Melraria.Utils.Helpers
                 IntPtr hdc = graphics.GetHdc();
                 int HResolution = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
                 graphics.ReleaseHdc(hdc);
+                graphics.Dispose();
 
                 if (HResolution < 900)
                 {
@@ -147,6 +145,7 @@ namespace Melraria.Utils.Helpers
                 int PhysicalWidth = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
                 int LogPixelsX = GetDeviceCaps(hdc, (int)DeviceCap.LOGPIXELSX);
                 graphics.ReleaseHdc(hdc);
+                graphics.Dispose();
 
                 // This is the physical-to-logical height ratio. For example, a desktop height of
                 // 2160 with VERTRES 1440 gives 1.5.

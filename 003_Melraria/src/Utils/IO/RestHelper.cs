@@ -84,8 +84,7 @@ namespace Melraria.Utils.IO
             addDelimeter = true;
           }
 
-          // Keys and values are not URL-encoded; reserved characters pass through as written.
-          sb.AppendFormat("{0}={1}", param.Key, param.Value);
+          sb.AppendFormat("{0}={1}", Uri.EscapeDataString(param.Key), Uri.EscapeDataString(param.Value ?? string.Empty));
         }
       }
 
