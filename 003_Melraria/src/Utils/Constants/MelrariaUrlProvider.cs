@@ -144,23 +144,23 @@ namespace Melraria.Utils.Constants
         {
             // GetProperties returns only public properties. The private setters still work,
             // because PropertyInfo.SetValue uses them.
-            var myPrp = GetType().GetProperties().Where(pr => pr.GetCustomAttributes(typeof(ConstInitPropertyAttribute), true).Any());
+            var constInitProperties = GetType().GetProperties().Where(pr => pr.GetCustomAttributes(typeof(ConstInitPropertyAttribute), true).Any());
             
-            if (myPrp.Any())
+            if (constInitProperties.Any())
             {
-                var myProp = myPrp.ToDictionary(p => p.Name, info => info);
+                var propertiesByName = constInitProperties.ToDictionary(p => p.Name, info => info);
 
-                var myCurrentAssembly = Assembly.GetEntryAssembly();
+                var entryAssembly = Assembly.GetEntryAssembly();
 
                 // Every type and every static field of the entry assembly is scanned. If several
                 // fields name the same property, the last one visited wins.
-                foreach (var type in myCurrentAssembly.GetTypes())
+                foreach (var type in entryAssembly.GetTypes())
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                        foreach (var att in field.GetCustomAttributes(typeof(ConstInitAttribute), true).Cast<ConstInitAttribute>().Where(myAttr => myProp.ContainsKey(myAttr.name)))
+                        foreach (var att in field.GetCustomAttributes(typeof(ConstInitAttribute), true).Cast<ConstInitAttribute>().Where(myAttr => propertiesByName.ContainsKey(myAttr.name)))
                         {
                             // The field's value must be assignable to the property type, bool
                             // here. Otherwise SetValue throws inside the type initialiser.
-                            myProp[att.name].SetValue(this, field.GetValue(null), null);
+                            propertiesByName[att.name].SetValue(this, field.GetValue(null), null);
 
                             Console.WriteLine("Value of ConfigConstant {0} is {1}", att.name, field.GetValue(null));
                         }

@@ -142,14 +142,14 @@ namespace Melraria.Utils.Helpers
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
                 IntPtr hdc = graphics.GetHdc();
                 int HResolution = GetDeviceCaps(hdc, (int)DeviceCap.VERTRES);
-                int PhysicalWidth = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
+                int PhysicalHeight = GetDeviceCaps(hdc, (int)DeviceCap.DESKTOPVERTRES);
                 int LogPixelsX = GetDeviceCaps(hdc, (int)DeviceCap.LOGPIXELSX);
                 graphics.ReleaseHdc(hdc);
                 graphics.Dispose();
 
                 // This is the physical-to-logical height ratio. For example, a desktop height of
                 // 2160 with VERTRES 1440 gives 1.5.
-                float scaleFactor = (float)PhysicalWidth / (float)HResolution;
+                float scaleFactor = (float)PhysicalHeight / (float)HResolution;
 
                 // The DPI factor takes precedence when it is above 1. For example, LOGPIXELSX 144
                 // gives 144 / 96 = 1.5.
