@@ -306,8 +306,7 @@ namespace Melraria.Events.Metadata
                 try
                 {
                     string partnerInfoStr = File.ReadAllText(PartnerOptionsFile);
-                    var partnerInfo = JsonConvert.DeserializeObject<PartnerInfo>(partnerInfoStr);
-                    return partnerInfo;
+                    return JsonConvert.DeserializeObject<PartnerInfo>(partnerInfoStr);
                 }
                 catch (Exception ex)
                 {

@@ -37,7 +37,7 @@ namespace Melraria.Compression.Compressors
                 // The length counts UTF-8 bytes, not characters, so it matches what the decoder
                 // must produce.
                 temp.AddRange(GetContentLenghtInfo(content.Length));
-                temp.AddRange(output.ToArray());
+                temp.AddRange(output);
 
                 return new CompressionResult(temp.ToArray());
             }

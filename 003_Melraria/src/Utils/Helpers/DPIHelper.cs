@@ -149,7 +149,7 @@ namespace Melraria.Utils.Helpers
 
                 // This is the physical-to-logical height ratio. For example, a desktop height of
                 // 2160 with VERTRES 1440 gives 1.5.
-                float scaleFactor = (float)PhysicalHeight / (float)HResolution;
+                float scaleFactor = (float)PhysicalHeight / HResolution;
 
                 // The DPI factor takes precedence when it is above 1. For example, LOGPIXELSX 144
                 // gives 144 / 96 = 1.5.

@@ -18,7 +18,7 @@ namespace Melraria.Utils.IO
 
     public static string ToFile(params string[] args)
     {
-      return ((IEnumerable<string>) args.ToArray()).ToFile();
+      return args.ToFile();
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ namespace Melraria.Utils.IO
     public static string ToFile(this string value, params string[] args)
     {
       // Same as the params overload with value placed first.
-      return ((IEnumerable<string>) new[] { value }.Concat(args).ToArray()).ToFile();
+      return new[] { value }.Concat(args).ToFile();
     }
 
     /// <summary>
