@@ -62,7 +62,7 @@ namespace Melraria.Compression.Compressors
             try
             {
                 // The output buffer takes the original length stored in the header.
-                var output = new byte[input.Length > 12 ? BitConverter.ToInt32(input, 8) : 0];
+                var output = new byte[input.Length > 12 ? BitConverter.ToInt32(input, _magicNumber.Length) : 0];
 
                 // actual uncompressed lenght is the number return from decompress operation
                 var uncompressedLenght = LZ4Codec.Decode(encodedData, 0, encodedData.Length, output, 0, output.Length);
